@@ -79,30 +79,30 @@ public class ArenaManager : MonoBehaviour
     void Start()
     {
         EncryptedPlayerPrefs.keys = new string[24];
-        EncryptedPlayerPrefs.keys[0] = "<ENCRYPTION_KEY_0>";
-        EncryptedPlayerPrefs.keys[1] = "<ENCRYPTION_KEY_1>";
-        EncryptedPlayerPrefs.keys[2] = "<ENCRYPTION_KEY_2>";
-        EncryptedPlayerPrefs.keys[3] = "<ENCRYPTION_KEY_3>";
-        EncryptedPlayerPrefs.keys[4] = "<ENCRYPTION_KEY_4>";
-        EncryptedPlayerPrefs.keys[5] = "<ENCRYPTION_KEY_5>";
-        EncryptedPlayerPrefs.keys[6] = "<ENCRYPTION_KEY_6>";
-        EncryptedPlayerPrefs.keys[7] = "<ENCRYPTION_KEY_7>";
-        EncryptedPlayerPrefs.keys[8] = "<ENCRYPTION_KEY_8>";
-        EncryptedPlayerPrefs.keys[9] = "<ENCRYPTION_KEY_9>";
-        EncryptedPlayerPrefs.keys[10] = "<ENCRYPTION_KEY_10>";
-        EncryptedPlayerPrefs.keys[11] = "<ENCRYPTION_KEY_11>";
-        EncryptedPlayerPrefs.keys[12] = "<ENCRYPTION_KEY_12>";
-        EncryptedPlayerPrefs.keys[13] = "<ENCRYPTION_KEY_13>";
-        EncryptedPlayerPrefs.keys[14] = "<ENCRYPTION_KEY_14>";
-        EncryptedPlayerPrefs.keys[15] = "<ENCRYPTION_KEY_15>";
-        EncryptedPlayerPrefs.keys[16] = "<ENCRYPTION_KEY_16>";
-        EncryptedPlayerPrefs.keys[17] = "<ENCRYPTION_KEY_17>";
-        EncryptedPlayerPrefs.keys[18] = "<ENCRYPTION_KEY_18>";
-        EncryptedPlayerPrefs.keys[19] = "<ENCRYPTION_KEY_19>";
-        EncryptedPlayerPrefs.keys[20] = "<ENCRYPTION_KEY_20>";
-        EncryptedPlayerPrefs.keys[21] = "<ENCRYPTION_KEY_21>";
-        EncryptedPlayerPrefs.keys[22] = "<ENCRYPTION_KEY_22>";
-        EncryptedPlayerPrefs.keys[23] = "<ENCRYPTION_KEY_23>";
+        EncryptedPlayerPrefs.keys[0] = "KEY_PLACEHOLDER_01";
+        EncryptedPlayerPrefs.keys[1] = "KEY_PLACEHOLDER_02";
+        EncryptedPlayerPrefs.keys[2] = "KEY_PLACEHOLDER_03";
+        EncryptedPlayerPrefs.keys[3] = "KEY_PLACEHOLDER_04";
+        EncryptedPlayerPrefs.keys[4] = "KEY_PLACEHOLDER_05";
+        EncryptedPlayerPrefs.keys[5] = "KEY_PLACEHOLDER_06";
+        EncryptedPlayerPrefs.keys[6] = "KEY_PLACEHOLDER_07";
+        EncryptedPlayerPrefs.keys[7] = "KEY_PLACEHOLDER_08";
+        EncryptedPlayerPrefs.keys[8] = "KEY_PLACEHOLDER_09";
+        EncryptedPlayerPrefs.keys[9] = "KEY_PLACEHOLDER_10";
+        EncryptedPlayerPrefs.keys[10] = "KEY_PLACEHOLDER_11";
+        EncryptedPlayerPrefs.keys[11] = "KEY_PLACEHOLDER_12";
+        EncryptedPlayerPrefs.keys[12] = "KEY_PLACEHOLDER_13";
+        EncryptedPlayerPrefs.keys[13] = "KEY_PLACEHOLDER_14";
+        EncryptedPlayerPrefs.keys[14] = "KEY_PLACEHOLDER_15";
+        EncryptedPlayerPrefs.keys[15] = "KEY_PLACEHOLDER_16";
+        EncryptedPlayerPrefs.keys[16] = "KEY_PLACEHOLDER_17";
+        EncryptedPlayerPrefs.keys[17] = "KEY_PLACEHOLDER_18";
+        EncryptedPlayerPrefs.keys[18] = "KEY_PLACEHOLDER_19";
+        EncryptedPlayerPrefs.keys[19] = "KEY_PLACEHOLDER_20";
+        EncryptedPlayerPrefs.keys[20] = "KEY_PLACEHOLDER_21";
+        EncryptedPlayerPrefs.keys[21] = "KEY_PLACEHOLDER_22";
+        EncryptedPlayerPrefs.keys[22] = "KEY_PLACEHOLDER_23";
+        EncryptedPlayerPrefs.keys[23] = "KEY_PLACEHOLDER_24";
         lbl_myPlayer.text = PhotonNetwork.player.name;
         img_myPlayer.spriteName = selectedCharacter;
         Hashtable customProp = new Hashtable();
@@ -116,6 +116,7 @@ public class ArenaManager : MonoBehaviour
             btn_cancelsearch.SetActive(false);
             isMatchStarted = true;
         }
+        isSetted = true;
     }
 
     [PunRPC]

@@ -64,8 +64,8 @@ public class CharacterBase : Photon.MonoBehaviour
 		if(photonView.isMine)
 			maxHealth=health;
 		
-		Color blueColor=new Color(1f,0.4745098f,0);
-		Color redColor=new Color (0,0,0.5137255f);
+		Color blueColor=new Color(0,0.4745098f,1f);
+		Color redColor=new Color (0.5137255f,0,0);
 		
 		if(!isArena)
 		{
@@ -181,6 +181,8 @@ public class CharacterBase : Photon.MonoBehaviour
 	
 	private IEnumerator StartStun(float time)
 	{
+		stunned=true;
+		
 		if(photonView.isMine)
 		{
 			GetComponent<AxisPlayerMove>().isStunned=true;
@@ -201,6 +203,8 @@ public class CharacterBase : Photon.MonoBehaviour
 	public void FinishStun()
 	{
 		StopCoroutine("StartStun");
+
+		stunned=false;
 		
 		if(photonView.isMine)
 		{

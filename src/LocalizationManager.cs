@@ -33,7 +33,7 @@ public class LocalizationManager : MonoBehaviour {
 		"KEY_PLACEHOLDER_23", 
 		"KEY_PLACEHOLDER_24",
 		};
-		if (!EncryptedPlayerPrefs.HasKey ("Language"))
+		if (!EncryptedPlayerPrefs.HasKey ("Flag"))
 		{
 			EncryptedPlayerPrefs.SetString("Flag","Flag_of_England");
 		}

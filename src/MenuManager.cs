@@ -62,7 +62,6 @@ public class MenuManager : MonoBehaviour {
 
         EncryptedPlayerPrefs.keys = new string[24]
                 {
-            "KEY_PLACEHOLDER_00",
             "KEY_PLACEHOLDER_01",
             "KEY_PLACEHOLDER_02",
             "KEY_PLACEHOLDER_03",
@@ -86,6 +85,7 @@ public class MenuManager : MonoBehaviour {
             "KEY_PLACEHOLDER_21",
             "KEY_PLACEHOLDER_22",
             "KEY_PLACEHOLDER_23",
+            "KEY_PLACEHOLDER_24",
                 };
 
         if (!EncryptedPlayerPrefs.HasKey("Kills")) {

@@ -36,7 +36,6 @@ public class QuestManager : MonoBehaviour {
     void Start() {
         EncryptedPlayerPrefs.keys = new string[24]
         {
-            "KEY_PLACEHOLDER_00",
             "KEY_PLACEHOLDER_01",
             "KEY_PLACEHOLDER_02",
             "KEY_PLACEHOLDER_03",
@@ -60,6 +59,7 @@ public class QuestManager : MonoBehaviour {
             "KEY_PLACEHOLDER_21",
             "KEY_PLACEHOLDER_22",
             "KEY_PLACEHOLDER_23",
+            "KEY_PLACEHOLDER_24",
         };
 
         if (!EncryptedPlayerPrefs.HasKey("ArenaWins")) {

@@ -241,6 +241,8 @@ public class WarriorClass : MonoBehaviour
 
         Debug.DrawRay(GetComponent<AxisPlayerMove>().myRotationObject.position, fwd * 7f, Color.green);
 
+        nextChargePos = transform.position;
+
         if (Physics.Raycast(GetComponent<AxisPlayerMove>().myRotationObject.position, fwd, out hit, 7f))
         {
             if (hit.transform.tag != "BuffContainer")
