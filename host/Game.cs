@@ -150,8 +150,8 @@ public static class Game
 			if (w is UILabel label && label.text != "")
 				Console.WriteLine("  label " + Path(w.transform) + ": " + label.text + color);
 			else if (w is UISprite sprite && sprite.spriteName != "")
-				Console.WriteLine("  sprite " + Path(w.transform) + ": " + sprite.spriteName + " fill " + sprite.fillAmount.ToString("F2", CultureInfo.InvariantCulture)
-					+ " width " + w.transform.localScale.x.ToString("F2", CultureInfo.InvariantCulture) + color);
+				Console.WriteLine("  sprite " + Path(w.transform) + ": " + sprite.spriteName + (sprite.fillAmount == 1 ? "" : " fill " + sprite.fillAmount.ToString("F2", CultureInfo.InvariantCulture))
+					+ (w.transform.localScale.x == 1 ? "" : " width " + w.transform.localScale.x.ToString("F2", CultureInfo.InvariantCulture)) + color);
 		}
 		foreach (HUDText hud in UnityEngine.Object.FindObjectsOfType<HUDText>())
 			foreach (HUDText.Entry e in hud.entries)

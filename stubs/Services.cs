@@ -1,4 +1,5 @@
-// Stand-ins for the ads, billing, sign-in and recording services: offline answers, nothing is ever paid.
+// Plain stand-ins for the services, not rebuilt: Unity Ads (always ready, every ad finishes), Ultimate Mobile billing
+// (connects; every purchase answers unpaid) and game services sign-in, Everyplay recording; and two namespaces only named in a using.
 using UnityEngine;
 
 namespace UnityEngine.Advertisements {
@@ -32,18 +33,7 @@ namespace Pathfinding { }
 
 namespace SA.Common.Pattern {
 	public class Singleton<T> where T : new() {
-		static T instance;
-		static bool created;
-
-		public static T Instance {
-			get {
-				if (!created) {
-					instance = new T();
-					created = true;
-				}
-				return instance;
-			}
-		}
+		public static readonly T Instance = new T();
 	}
 }
 
@@ -72,6 +62,7 @@ public class UM_InAppPurchaseManager {
 	}
 
 	public virtual void Purchase(string productId) {
+		Debug.Log("Store: " + productId + " was not paid");
 		FinishPurchase(new UM_PurchaseResult { isSuccess = false, product = new UM_InAppProduct { id = productId } });
 	}
 

@@ -109,7 +109,7 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		static string last;
+		static Dictionary<string, int> lastFrame = new Dictionary<string, int>();
 		public static void Log(object message) { Write(message); }
 		public static void LogWarning(object message) { Write(message); }
 		public static void LogError(object message) { Write(message); }
@@ -117,9 +117,9 @@ namespace UnityEngine
 		static void Write(object message)
 		{
 			string text = message == null ? "Null" : message.ToString();
-			if (text != last)
+			if (!lastFrame.TryGetValue(text, out int frame) || frame < Time.frameCount - 1)
 				Console.WriteLine(text);
-			last = text;
+			lastFrame[text] = Time.frameCount;
 		}
 	}
 
