@@ -52,6 +52,7 @@ public class ExperienceSystem : MonoBehaviour
 				{
 					currentXP-=maxValue;
 					LevelUp();
+					maxValue=levelExpCap[currentLevel-1];
 				}
 			}
 		}

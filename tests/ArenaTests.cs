@@ -1,24 +1,88 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using static Play;
 
 public class ArenaTests
 {
-	static void P(string s) { System.Console.WriteLine("## " + s); }
-	static string Buff() { var b = Get<BuffContainer>("BuffContainer"); string s = ""; foreach (var x in b.buffBases) s += x.gameObject.activeSelf ? x.name : "-"; return s + " type " + b.currentBuffType + " coll " + Find("BuffContainer").GetComponent<BoxCollider>().enabled + " t " + Time.time; }
+	static string[] Feed()
+	{
+		Transform g = Find("actionGrid").transform;
+		return Enumerable.Range(0, g.childCount).Select(i => g.GetChild(i).GetComponent<UILabel>().text.Trim()).ToArray();
+	}
+
+	[Fact]
+	public void Match_CountdownSpawnsAndAKillWinsBackToMenu()
+	{
+		ToArena("Warrior");
+		Do("join Bob", "wait 4.5");
+		Assert.False(PhotonNetwork.room.open);
+		Assert.Equal("3", Label("lbl_ArenaAlert"));
+		Do("wait 2.6", "spawn Bob Warrior0 -3 0 0", "rpc Bob 1 SetPlayerName Bob Mage 2", "wait 0.5");
+		Assert.Equal("GO!", Label("lbl_ArenaAlert"));
+		Assert.Equal(new Vector3(-6, 0, 0), Find("1001").transform.position);
+		Assert.Equal("Bob", Label("lbl_enemyPlayer"));
+		Assert.Equal("Mage", Get<UISprite>("img_enemyPlayer").spriteName);
+		for (int i = 0; i < 10 && Label("lbl_ArenaAlert") == "GO!"; i++)
+			Do("click 1001 act_InputBasicAttack", "wait 1.1");
+		Assert.Equal("YOU WIN!", Label("lbl_ArenaAlert"));
+		Assert.Equal(new[] { 1501, 1, 1, 41 }, new[] { "Ratings", "ArenaWins", "ArenaStrike", "crystal" }.Select(Pref));
+		Do("wait 6.5");
+		Assert.Equal("Menu", Engine.sceneName);
+		Assert.Equal("1501", Label("lbl_Rating"));
+	}
+
 	[Theory]
-	[InlineData(1)]
-	[InlineData(3)]
-	[InlineData(4)]
-	public void Explore(int seed)
+	[InlineData(true, "rpc Bob 1001 TakeDamage 500 2001", 1499, 0, "YOU HAVE LOST!")]
+	[InlineData(true, "leave Bob", 1500, 2, "Your opponent has disconnected!")]
+	[InlineData(true, "click _ArenaManager act_Retire", 1499, 0, "Menu")]
+	[InlineData(true, "pause", 1499, 0, "Menu")]
+	[InlineData(false, "click _ArenaManager act_CancelSearch", 1500, 2, "Menu")]
+	public void MatchEnd_RatingAndStrike(bool started, string command, int rating, int strike, string shown)
+	{
+		if (started)
+			ArenaMatch("Warrior");
+		else
+			ToArena("Warrior");
+		EncryptedPlayerPrefs.SetInt("ArenaStrike", 2);
+		Do(command, "wait 0.5");
+		Assert.Equal(shown, shown == "Menu" ? Engine.sceneName : Label("lbl_ArenaAlert"));
+		Assert.Equal(rating, Pref("Ratings"));
+		Assert.Equal(strike, Pref("ArenaStrike"));
+		Assert.Equal(0, Pref("ArenaWins"));
+	}
+
+	[Fact]
+	public void Feed_KeepsEachEntryForItsTimeAndAtMostFive()
+	{
+		ToArena("Warrior");
+		Do("wait 5", "join Bob", "wait 10.5");
+		Assert.Equal(new[] { "Bob joined arena" }, Feed());
+		Do("join Cid", "join Dan", "join Eve", "join Fay", "join Gus", "wait 0.1");
+		Assert.Equal(new[] { "Cid", "Dan", "Eve", "Fay", "Gus" }.Select(n => n + " joined arena"), Feed());
+	}
+
+	[Theory]
+	[InlineData(1, "Renew", 150, 200, 200)]
+	[InlineData(3, "Enrage", 14, 19, 14)]
+	[InlineData(4, "Speed", 7.1f, 9.1f, 7.1f)]
+	public void Buff_GivesItsEffectAndANewOneComes10sLater(int seed, string buff, float before, float taken, float after)
 	{
 		Start(seed);
-		Do("wait 0.2", "click MenuManager act_SelectWarrior", "click MenuManager act_GameModeScreen", "click MenuManager act_ArenaPlay", "wait 0.2");
-		Do("join Bob", "wait 7", "spawn Bob Warrior0 -3 0 0", "wait 0.5");
-		var me = Get<CharacterBase>("1001");
-		P(Buff() + " str " + me.strength + " speed " + Get<AxisPlayerMove>("1001").moveSpeed + " h " + me.health);
-		Do("rpc Bob 1001 TakeDamage 50 2001", "axis Vertical 1", "wait 0.85", "axis Vertical 0", "axis Horizontal 1", "wait 0.85", "axis Horizontal 0", "wait 0.1");
-		P(Find("1001").transform.position + " " + Buff() + " str " + me.strength + " speed " + Get<AxisPlayerMove>("1001").moveSpeed + " h " + me.health);
-		for (int i = 0; i < 12; i++) { Do("wait 1"); P(Buff()+ " str " + me.strength + " speed " + Get<AxisPlayerMove>("1001").moveSpeed + " h " + me.health); }
+		Do("wait 0.2", "click MenuManager act_SelectWarrior", "click MenuManager act_GameModeScreen", "click MenuManager act_ArenaPlay", "wait 0.2",
+			"join Bob", "wait 7", "spawn Bob Warrior0 -3 0 0", "wait 0.5", "rpc Bob 1001 TakeDamage 50 2001", "wait 0.1");
+		CharacterBase me = Get<CharacterBase>("1001");
+		float Stat() => buff == "Renew" ? me.health : buff == "Enrage" ? me.strength : Get<AxisPlayerMove>("1001").moveSpeed;
+		Assert.NotNull(Find(buff));
+		Assert.Equal(before, Stat(), 3);
+		Do("axis Vertical 1", "wait 0.85", "axis Vertical 0", "axis Horizontal 1", "wait 0.85", "axis Horizontal -1", "wait 0.4", "axis Horizontal 0");
+		Assert.Equal(taken, Stat(), 3);
+		Assert.Null(Find(buff));
+		Do("wait 8.6");
+		Assert.Equal(taken, Stat(), 3);
+		Assert.False(Find("BuffContainer").GetComponent<BoxCollider>().enabled);
+		Do("wait 1.2");
+		Assert.Equal(after, Stat(), 3);
+		Assert.True(Find("BuffContainer").GetComponent<BoxCollider>().enabled);
 	}
 }
