@@ -32,6 +32,16 @@ public class ArenaTests
 		Assert.Equal("1501", Label("lbl_Rating"));
 	}
 
+	[Fact]
+	public void Match_TheJoinerSpawnsAtTheSecondPoint()
+	{
+		Start();
+		Do("room Bob Arena Arena1", "wait 0.2", "click MenuManager act_SelectWarrior", "click MenuManager act_GameModeScreen", "click MenuManager act_ArenaPlay", "wait 0.5");
+		Assert.Null(Find("btn_cancelsearch"));
+		Do("rpc Bob 1 ArenaStarting", "wait 6.5");
+		Assert.Equal(new Vector3(6, 0, 0), Find("2001").transform.position);
+	}
+
 	[Theory]
 	[InlineData(true, "rpc Bob 1001 TakeDamage 500 2001", 1499, 0, "YOU HAVE LOST!")]
 	[InlineData(true, "leave Bob", 1500, 2, "Your opponent has disconnected!")]
@@ -53,13 +63,13 @@ public class ArenaTests
 	}
 
 	[Fact]
-	public void Feed_KeepsEachEntryForItsTimeAndAtMostFive()
+	public void Feed_ShowsJoinsAndLeaves_EachForItsTime()
 	{
 		ToArena("Warrior");
 		Do("wait 5", "join Bob", "wait 10.5");
 		Assert.Equal(new[] { "Bob joined arena" }, Feed());
-		Do("join Cid", "join Dan", "join Eve", "join Fay", "join Gus", "wait 0.1");
-		Assert.Equal(new[] { "Cid", "Dan", "Eve", "Fay", "Gus" }.Select(n => n + " joined arena"), Feed());
+		Do("leave Bob", "wait 0.1");
+		Assert.Equal(new[] { "Bob joined arena", "Bob left arena" }, Feed());
 	}
 
 	[Theory]

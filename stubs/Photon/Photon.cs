@@ -369,6 +369,11 @@ public static class PhotonServer
 		PhotonPlayer joining = new PhotonPlayer { ID = ++target.lastActor, name = playerName, customProperties = properties };
 		PhotonNetwork.Post(() =>
 		{
+			if (!target.open || target.players.Count >= target.maxPlayers)
+			{
+				Debug.Log(playerName + " could not join the closed or full room " + target.name);
+				return;
+			}
 			target.players.Add(joining);
 			Engine.Broadcast("OnPhotonPlayerConnected", joining);
 		});
