@@ -73,7 +73,6 @@ public class Room
 	internal PhotonPlayer master;
 	internal int lastActor;
 	internal List<Buffered> buffer = new List<Buffered>();
-	public int playerCount { get { return players.Count; } }
 	public void SetCustomProperties(Hashtable changed)
 	{
 		foreach (KeyValuePair<object, object> p in changed)

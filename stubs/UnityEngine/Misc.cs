@@ -23,17 +23,16 @@ namespace UnityEngine
 
 	public static class Input
 	{
-		static HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>(), tapped = new HashSet<KeyCode>();
+		static HashSet<KeyCode> down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>(), tapped = new HashSet<KeyCode>();
 		static Dictionary<string, float> axes = new Dictionary<string, float>();
 		public static Vector3 mousePosition;
 
-		public static bool GetKey(KeyCode key) { return held.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
 		public static float GetAxis(string axis) { return axes.TryGetValue(axis, out float v) ? v : 0f; }
 
-		public static void Press(KeyCode key) { held.Add(key); down.Add(key); }
-		public static void Release(KeyCode key) { held.Remove(key); up.Add(key); }
+		public static void Press(KeyCode key) { down.Add(key); }
+		public static void Release(KeyCode key) { up.Add(key); }
 		public static void Tap(KeyCode key) { Press(key); tapped.Add(key); }
 		public static void SetAxis(string axis, float value) { axes[axis] = value; }
 
@@ -47,7 +46,7 @@ namespace UnityEngine
 		}
 		internal static void Reset()
 		{
-			held.Clear(); down.Clear(); up.Clear(); tapped.Clear(); axes.Clear();
+			down.Clear(); up.Clear(); tapped.Clear(); axes.Clear();
 			mousePosition = Vector3.zero;
 		}
 	}
@@ -134,7 +133,6 @@ namespace UnityEngine
 		public static bool HasKey(string key) { return values.ContainsKey(key); }
 		public static string GetString(string key, string defaultValue = "") { return values.TryGetValue(key, out string v) ? v : defaultValue; }
 		public static void SetString(string key, string value) { values[key] = value; }
-		public static void DeleteKey(string key) { values.Remove(key); }
 		public static void DeleteAll() { values.Clear(); }
 	}
 }
