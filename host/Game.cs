@@ -156,6 +156,9 @@ public static class Game
 		foreach (HUDText hud in UnityEngine.Object.FindObjectsOfType<HUDText>())
 			foreach (HUDText.Entry e in hud.entries)
 				Console.WriteLine("  hud " + Path(hud.transform) + ": " + e.text);
+		foreach (Animator a in UnityEngine.Object.FindObjectsOfType<Animator>())
+			if (a.activeBools.Any() || a.triggers.Count > 0)
+				Console.WriteLine("  animator " + Path(a.transform) + ": " + string.Join(" ", a.activeBools) + (a.triggers.Count > 0 ? " (last trigger " + a.triggers[a.triggers.Count - 1] + ")" : ""));
 		foreach (PhotonView v in UnityEngine.Object.FindObjectsOfType<PhotonView>())
 		{
 			CharacterBase cb = v.GetComponent<CharacterBase>();

@@ -78,6 +78,7 @@ namespace UnityEngine
 		public List<string> triggers = new List<string>();
 		public void SetBool(string name, bool value) { bools[name] = value; }
 		public bool GetBool(string name) { return bools.TryGetValue(name, out bool v) && v; }
+		public IEnumerable<string> activeBools { get { foreach (KeyValuePair<string, bool> b in bools) if (b.Value) yield return b.Key; } }
 		public void SetTrigger(string name) { triggers.Add(name); }
 	}
 
