@@ -7,7 +7,7 @@ using static Play;
 public class CharacterTests
 {
 	static float Hp(string view) { return Get<CharacterBase>(view).health; }
-	static Transform Part(string view, string child) { return Find(view).transform.Find(child); }
+	static Transform Part(string view, string child) { return Find(view).transform.FindChild(child); }
 	static Vector3 Me { get { return Find("1001").transform.position; } }
 
 	static float Loss(params string[] commands)
@@ -91,11 +91,11 @@ public class CharacterTests
 	{
 		ArenaMatch("Warrior", "Warrior0", -2);
 		Assert.Equal(0, Loss("click 1001 act_InputBasicAttack", "wait 0.5"));
-		Assert.InRange(Part("1001", "SkillContainer").Find("Skill1CD").GetComponent<UISprite>().fillAmount, 0.4f, 0.6f);
+		Assert.InRange(Part("1001", "SkillContainer").FindChild("Skill1CD").GetComponent<UISprite>().fillAmount, 0.4f, 0.6f);
 		Assert.InRange(Loss("rpc Bob 1001 Stunned 5", "rpc Bob 1001 Slowed 5", "wait 0.1", "key Alpha2", "wait 2.6"), 130, 140);
 		Assert.False(Get<CharacterBase>("1001").stunned || Get<CharacterBase>("1001").slowed);
 		Do("hold Alpha3", "wait 0.2");
-		Assert.True(Part("1001", "Model").Find("SkillArrow").GetComponent<SpriteRenderer>().enabled);
+		Assert.True(Part("1001", "Model").FindChild("SkillArrow").GetComponent<SpriteRenderer>().enabled);
 		Assert.InRange(Loss("release Alpha3", "wait 0.3"), 40, 41);
 	}
 
@@ -104,7 +104,7 @@ public class CharacterTests
 	{
 		ArenaMatch("Mage");
 		Do("hold Alpha1", "wait 0.2");
-		Assert.True(Part("1001", "Model").Find("SkillArrow").GetComponent<SpriteRenderer>().enabled);
+		Assert.True(Part("1001", "Model").FindChild("SkillArrow").GetComponent<SpriteRenderer>().enabled);
 		Assert.InRange(Loss("release Alpha1", "wait 0.5"), 22, 24);
 		Assert.InRange(Loss("click 1001 act_InputFrostboltDown", "click 1001 act_InputFrostboltUp", "wait 0.5"), 36, 38);
 		Assert.InRange(Loss("key Alpha3", "wait 0.6"), 20, 23);

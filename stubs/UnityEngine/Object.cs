@@ -184,7 +184,6 @@ namespace UnityEngine
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
 		public Transform FindChild(string childName) { return children.Find(c => c.name == childName); }
-		public Transform Find(string childName) { return FindChild(childName); }
 	}
 
 	public sealed class Coroutine { }
