@@ -38,7 +38,7 @@ public static class Game
 		{
 			Execute(w);
 		}
-		catch (Exception e) when (e is ArgumentException || e is FormatException || e is IndexOutOfRangeException || e is InvalidOperationException)
+		catch (Exception e) when (e is ArgumentException || e is FormatException || e is IndexOutOfRangeException || e is InvalidOperationException || e is InvalidCastException)
 		{
 			Console.WriteLine("? " + e.Message);
 		}
@@ -81,7 +81,7 @@ public static class Game
 				Show();
 				break;
 			case "room":
-				PhotonServer.OpenRoom(w[1], w[2], w[3]);
+				PhotonServer.OpenRoom(w[1], w[2], w[3], w.Length > 4 ? new Hashtable { { "team", int.Parse(w[4]) } } : new Hashtable());
 				break;
 			case "join":
 				if (PhotonNetwork.room == null)
@@ -97,6 +97,9 @@ public static class Game
 			case "rpc":
 				Rpc(Player(w[1]), Target(w[2]).GetComponent<PhotonView>(), w[3], w.Skip(4).ToArray());
 				break;
+			case "send":
+				PhotonServer.Send(Player(w[1]), Target(w[2]).GetComponent<PhotonView>() ?? throw new ArgumentException("that object has no PhotonView"), w.Skip(3).Select(Value).ToArray());
+				break;
 			case "disconnect":
 				PhotonServer.Drop();
 				break;
@@ -107,6 +110,20 @@ public static class Game
 	}
 
 	static float Number(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+
+	static object Value(string s)
+	{
+		if (s == "true" || s == "false")
+			return s == "true";
+		float[] n = s.Split(',').Select(Number).ToArray();
+		if (n.Length == 3)
+			return new Vector3(n[0], n[1], n[2]);
+		if (n.Length == 4)
+			return new Quaternion(n[0], n[1], n[2], n[3]);
+		if (n.Length == 1)
+			return n[0];
+		throw new FormatException("'" + s + "' is no number, x,y,z or x,y,z,w");
+	}
 
 	static GameObject Target(string name)
 	{
@@ -132,7 +149,7 @@ public static class Game
 			foreach (MethodInfo m in mb.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
 				if (m.Name == method && m.IsDefined(typeof(PunRPC)) && m.GetParameters().Length == args.Length)
 				{
-					PhotonServer.Rpc(sender, view, method, m.GetParameters().Select((p, i) => Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray());
+					PhotonServer.Rpc(sender, view, method, m.GetParameters().Select((p, i) => p.ParameterType == typeof(Vector3) ? (Vector3)Value(args[i]) : Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray());
 					return;
 				}
 		throw new ArgumentException("no RPC " + method + " with " + args.Length + " argument(s)");

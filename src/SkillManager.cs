@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections;
 
 public class SkillManager : MonoBehaviour
 {
@@ -11,11 +12,16 @@ public class SkillManager : MonoBehaviour
 	private void Awake()
 	{
 		Destroy(gameObject,range/speed);
+		StartCoroutine(Fly());
 	}
 	
-	private void Update()
+	private IEnumerator Fly()
 	{
-		transform.position+=transform.forward*speed*Time.deltaTime;
+		while(true)
+		{
+			yield return null;
+			transform.position+=transform.forward*speed*Time.deltaTime;
+		}
 	}
 	
 	private void OnTriggerEnter(Collider other)

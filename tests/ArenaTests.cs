@@ -19,11 +19,11 @@ public class ArenaTests
 		Assert.False(PhotonNetwork.room.open);
 		Assert.Equal("3", Label("lbl_ArenaAlert"));
 		Do("wait 2.6", "spawn Bob Warrior0 -3 0 0", "rpc Bob 1 SetPlayerName Bob Mage 2", "wait 0.5");
-		Assert.Equal("GO!", Label("lbl_ArenaAlert"));
+		Assert.Null(Find("lbl_ArenaAlert"));
 		Assert.Equal(new Vector3(-6, 0, 0), Find("1001").transform.position);
 		Assert.Equal("Bob", Label("lbl_enemyPlayer"));
 		Assert.Equal("Mage", Get<UISprite>("img_enemyPlayer").spriteName);
-		for (int i = 0; i < 10 && Label("lbl_ArenaAlert") == "GO!"; i++)
+		for (int i = 0; i < 10 && Find("alertScreen") == null; i++)
 			Do("click 1001 act_InputBasicAttack", "wait 1.1");
 		Assert.Equal("YOU WIN!", Label("lbl_ArenaAlert"));
 		Assert.Equal(new[] { 1501, 1, 1, 41 }, new[] { "Ratings", "ArenaWins", "ArenaStrike", "crystal" }.Select(Pref));

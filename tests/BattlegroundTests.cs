@@ -138,6 +138,20 @@ public class BattlegroundTests
 	}
 
 	[Fact]
+	public void Team_JoiningAnEastOwnerPutsUsWest_AndHisCharacterKeepsItsViewOnRejoin()
+	{
+		Start();
+		Do("room Bob Battleground Battleground2 1", "wait 0.2", "click MenuManager act_SelectWarrior", "click MenuManager act_GameModeScreen", "click MenuManager act_QuickPlay", "wait 1.5");
+		Assert.Equal(2, Get<WorldManager>("_WorldManager").myTeamID);
+		Assert.Equal(Find("SpawnPoint2").transform.position, Find("2001").transform.position);
+		Do("spawn Bob Warrior0 0 0 0", "wait 0.1", "rpc Bob 1001 AddMeToTeam 1", "rpc Bob 1001 ISpawned", "wait 0.1");
+		Assert.Equal("Enemy", Find("1001").tag);
+		Assert.Equal(new[] { 0, 0.4745, 1 }, Rgb("1001"));
+		Do("click _WorldManager act_Quit", "wait 0.2", "click MenuManager act_GameModeScreen", "click MenuManager act_QuickPlay", "wait 1.5");
+		Assert.Equal("Warrior0(Clone)", Find("1001").name);
+	}
+
+	[Fact]
 	public void Buff_ANewMasterTakesItOver()
 	{
 		Start();

@@ -53,6 +53,19 @@ public class CharacterTests
 		}
 		Assert.True(Walk(0.5f) > 3);
 		Assert.Equal(new Vector3(-3, 0, 0), Find("2001").transform.position);
+		Do("send Bob 2001 0,0,0,1 3,0,2 true false false 150 200", "wait 1");
+		Assert.True(Vector3.Distance(new Vector3(3, 0, 2), Find("2001").transform.position) < 0.01f);
+		Assert.True(Part("2001", "Model").GetComponent<Animator>().GetBool("Run"));
+		Assert.Equal(0.75f, Part("2001", "HealthBar").localScale.x);
+	}
+
+	[Fact]
+	public void OthersProjectiles_FlyButOnlyTheCastersCopyHits()
+	{
+		Battleground();
+		Do("spawn Bob Hunter0 -8 0 0", "wait 0.1", "rpc Bob 2002 rpc_ThrowBasicArrow 50 2002", "wait 0.7");
+		Assert.InRange(Find("BasicArrow(Clone)").transform.position.z, 12.5f, 15);
+		Assert.Equal(100, Get<MinionBase>("Minion1").health);
 	}
 
 	[Fact]

@@ -108,6 +108,7 @@ public static class PhotonNetwork
 	public static PhotonPlayer player;
 	public static Room room;
 	internal static List<Room> rooms = new List<Room>();
+	internal static Dictionary<int, object[]> streams = new Dictionary<int, object[]>();
 	static List<KeyValuePair<int, Action>> queue = new List<KeyValuePair<int, Action>>();
 
 	public static void Reset()
@@ -115,6 +116,7 @@ public static class PhotonNetwork
 		prefabs.Clear();
 		rooms.Clear();
 		queue.Clear();
+		streams.Clear();
 		room = null;
 		player = new PhotonPlayer { isLocal = true, name = "" };
 		connectionState = ConnectionState.Disconnected;
@@ -151,7 +153,9 @@ public static class PhotonNetwork
 		{
 			PhotonStream stream = new PhotonStream { isWriting = true };
 			Serialize(view, stream);
-			if (!view.isMine && stream.data.Count > 0)
+			if (!view.isMine && streams.TryGetValue(view.viewID, out object[] sent))
+				Serialize(view, new PhotonStream { data = new List<object>(sent) });
+			else if (!view.isMine && stream.data.Count > 0)
 			{
 				stream.isWriting = false;
 				Serialize(view, stream);
@@ -260,6 +264,7 @@ public static class PhotonNetwork
 	{
 		Remove(room, player);
 		room = null;
+		streams.Clear();
 	}
 
 	internal static void Remove(Room from, PhotonPlayer leaving)
@@ -277,22 +282,22 @@ public static class PhotonNetwork
 
 	public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, int group)
 	{
-		return Spawn(player, prefabName, position, rotation, true);
+		return Spawn(player, prefabName, position, rotation);
 	}
 
-	internal static GameObject Spawn(PhotonPlayer owner, string prefabName, Vector3 position, Quaternion rotation, bool buffer)
+	internal static GameObject Spawn(PhotonPlayer owner, string prefabName, Vector3 position, Quaternion rotation, int[] replayedIDs = null)
 	{
 		GameObject go = (GameObject)Engine.Clone(prefabs[prefabName], position, rotation, false);
-		int first = 0;
-		foreach (PhotonView view in go.GetComponentsInChildren<PhotonView>(true))
+		PhotonView[] views = go.GetComponentsInChildren<PhotonView>(true);
+		int[] ids = replayedIDs ?? views.Select(v => owner.ID * 1000 + ++owner.lastView).ToArray();
+		for (int i = 0; i < views.Length; i++)
 		{
-			view.ownerId = owner.ID;
-			view.instantiated = true;
-			view.viewID = owner.ID * 1000 + ++owner.lastView;
-			first = first == 0 ? view.viewID : first;
+			views[i].ownerId = owner.ID;
+			views[i].instantiated = true;
+			views[i].viewID = ids[i];
 		}
-		if (buffer)
-			room.buffer.Add(new Buffered { sender = owner, viewID = first, act = () => Spawn(owner, prefabName, position, rotation, false) });
+		if (replayedIDs == null)
+			room.buffer.Add(new Buffered { sender = owner, viewID = ids.FirstOrDefault(), act = () => Spawn(owner, prefabName, position, rotation, ids) });
 		Engine.AwakeTree(go);
 		return go;
 	}
@@ -347,12 +352,12 @@ public static class PhotonNetwork
 
 public static class PhotonServer
 {
-	public static void OpenRoom(string playerName, string gameMode, string mapName)
+	public static void OpenRoom(string playerName, string gameMode, string mapName, Hashtable properties)
 	{
 		Room open = new Room { name = playerName, maxPlayers = gameMode == "Arena" ? 2 : 8 };
 		open.customProperties["GameMode"] = gameMode;
 		open.customProperties["MapName"] = mapName;
-		open.master = new PhotonPlayer { ID = ++open.lastActor, name = playerName };
+		open.master = new PhotonPlayer { ID = ++open.lastActor, name = playerName, customProperties = properties };
 		open.players.Add(open.master);
 		PhotonNetwork.rooms.Add(open);
 	}
@@ -393,13 +398,19 @@ public static class PhotonServer
 
 	public static void Spawn(PhotonPlayer owner, string prefabName, Vector3 position)
 	{
-		PhotonNetwork.Post(() => PhotonNetwork.Spawn(owner, prefabName, position, Quaternion.identity, true));
+		PhotonNetwork.Post(() => PhotonNetwork.Spawn(owner, prefabName, position, Quaternion.identity));
 	}
 
 	public static void Rpc(PhotonPlayer sender, PhotonView view, string method, object[] args)
 	{
 		int id = view.viewID;
 		PhotonNetwork.Post(() => PhotonNetwork.Execute(PhotonView.Find(id), id, method, args));
+	}
+
+	public static void Send(PhotonPlayer sender, PhotonView view, object[] values)
+	{
+		int id = view.viewID;
+		PhotonNetwork.Post(() => PhotonNetwork.streams[id] = values);
 	}
 
 	public static void Drop()
