@@ -77,6 +77,9 @@ public static class Game
 			case "pause":
 				Engine.Broadcast("OnApplicationPause", true);
 				break;
+			case "resume":
+				Engine.Broadcast("OnApplicationPause", false);
+				break;
 			case "show":
 				Show();
 				break;

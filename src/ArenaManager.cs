@@ -377,8 +377,10 @@ public class ArenaManager : MonoBehaviour
 	}
     #endregion Action Grid
 
-    void OnApplicationPause()
+    void OnApplicationPause(bool pause)
     {
+        if (!pause)
+            return;
         if (!isFinishedGame && isMatchStarted)
         {
             int newRating = EncryptedPlayerPrefs.GetInt("Ratings");

@@ -94,12 +94,12 @@ public class CharacterBase : Photon.MonoBehaviour
 	private void Update() 
 	{
 		if(Input.GetKeyDown(KeyCode.J) && GetComponent<PhotonView>().isMine)
-			GetComponent<PhotonView>().RPC("TakeDamage",PhotonTargets.All,10);
+			GetComponent<PhotonView>().RPC("TakeDamage",PhotonTargets.All,10,GetComponent<PhotonView>().viewID);
 	}
 	
 	[PunRPC]public void TakeDamage(int damage,int viewID) 
 	{
-		if(damage==0)return;
+		if(damage==0 || isDead)return;
 		
 		health-=damage;
 		AddHudText("-"+damage,Color.red,1f);

@@ -37,7 +37,7 @@ public class ExperienceSystem : MonoBehaviour
 	{
 		if(GetComponent<PhotonView>().isMine)
 		{			
-			int maxValue=levelExpCap[currentLevel-1];
+			int maxValue=levelExpCap[Mathf.Min(currentLevel,levelExpCap.Length)-1];
 			
 			currentXP+=amount;
 			
@@ -52,7 +52,7 @@ public class ExperienceSystem : MonoBehaviour
 				{
 					currentXP-=maxValue;
 					LevelUp();
-					maxValue=levelExpCap[currentLevel-1];
+					maxValue=levelExpCap[Mathf.Min(currentLevel,levelExpCap.Length)-1];
 				}
 			}
 		}
@@ -72,7 +72,7 @@ public class ExperienceSystem : MonoBehaviour
 			NewLevel();
 			
 			Vector3 expScale=worldManager.lvlExpBar.transform.localScale;
-			expScale.x=(float)currentXP/(float)levelExpCap[currentLevel-1];
+			expScale.x=(float)currentXP/(float)levelExpCap[Mathf.Min(currentLevel,levelExpCap.Length)-1];
 			
 			worldManager.lvlExpBar.transform.localScale=expScale;
 		}

@@ -203,7 +203,7 @@ public class MageClass : MonoBehaviour
             {
                 
                 
-                float distance = Vector3.Distance(hit.transform.position, GetComponent<AxisPlayerMove>().myRotationObject.position);
+                float distance = Vector3.Distance(hit.point, GetComponent<AxisPlayerMove>().myRotationObject.position);
                 if (distance >= 3)
                 {
                     nextTeleportPos = transform.position + GetComponent<AxisPlayerMove>().myRotationObject.forward * (distance-3);

@@ -155,7 +155,7 @@ public class QuestManager : MonoBehaviour {
                     quests[i].isCompleted = true;
                     EncryptedPlayerPrefs.SetInt(quests[i].name, 1);
                 }
-            } else if (quests[i].isClaimed) {
+            } else if (quests[i].isClaimed || quests[i].isCompleted) {
                 qc.lbl_reqs.text = quests[i].targetReq + "/" + quests[i].targetReq;
             } else {
                 if (EncryptedPlayerPrefs.HasKey(quests[i].name))

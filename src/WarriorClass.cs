@@ -247,7 +247,7 @@ public class WarriorClass : MonoBehaviour
         {
             if (hit.transform.tag != "BuffContainer")
             {
-                float hitPointDistance = Vector3.Distance(hit.transform.position, GetComponent<AxisPlayerMove>().myRotationObject.position);
+                float hitPointDistance = Vector3.Distance(hit.point, GetComponent<AxisPlayerMove>().myRotationObject.position);
 
                 if (hitPointDistance >= 3f)
                 {

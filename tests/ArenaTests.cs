@@ -46,7 +46,7 @@ public class ArenaTests
 	[InlineData(true, "rpc Bob 1001 TakeDamage 500 2001", 1499, 0, "YOU HAVE LOST!")]
 	[InlineData(true, "leave Bob", 1500, 2, "Your opponent has disconnected!")]
 	[InlineData(true, "click _ArenaManager act_Retire", 1499, 0, "Menu")]
-	[InlineData(true, "pause", 1499, 0, "Menu")]
+	[InlineData(true, "pause;resume", 1499, 0, "Menu")]
 	[InlineData(false, "click _ArenaManager act_CancelSearch", 1500, 2, "Menu")]
 	public void MatchEnd_RatingAndStrike(bool started, string command, int rating, int strike, string shown)
 	{
@@ -55,7 +55,8 @@ public class ArenaTests
 		else
 			ToArena("Warrior");
 		EncryptedPlayerPrefs.SetInt("ArenaStrike", 2);
-		Do(command, "wait 0.5");
+		Do(command.Split(';'));
+		Do("wait 0.5");
 		Assert.Equal(shown, shown == "Menu" ? Engine.sceneName : Label("lbl_ArenaAlert"));
 		Assert.Equal(rating, Pref("Ratings"));
 		Assert.Equal(strike, Pref("ArenaStrike"));

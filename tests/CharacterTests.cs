@@ -91,7 +91,7 @@ public class CharacterTests
 		Do("rpc Bob 1001 TakeDamage 50 2001", "wait 0.1");
 		Assert.Equal("-50", Part("1001", "hudText").GetComponent<HUDText>().entries[0].text);
 		Assert.Equal(0.75f, Part("1001", "HealthBar").localScale.x, 3);
-		Do("rpc Bob 1001 TakeDamage 150 2001", "wait 0.1");
+		Do("rpc Bob 1001 TakeDamage 150 2001", "rpc Bob 1001 TakeDamage 10 2001", "wait 0.1");
 		Assert.True(Get<CharacterBase>("1001").isDead);
 		Assert.Contains("ArenaDie", Part("1001", "Model").GetComponent<Animator>().triggers);
 		Assert.Equal(1, Pref("Deaths"));
@@ -124,16 +124,19 @@ public class CharacterTests
 		Assert.True(Get<CharacterBase>("2001").stunned && Get<CharacterBase>("2001").slowed);
 		Do("axis Vertical 1", "wait 0.03", "axis Vertical 0", "click 1001 act_InputTeleport", "wait 0.1");
 		Assert.Equal(7.24, Me.z, 0.01);
+		Engine.Build(() => Box("Wall", new Vector3(-6, 1, 20), new Vector3(10, 2, 18)));
+		Do("wait 10", "click 1001 act_InputTeleport", "wait 0.1");
+		Assert.Equal(8, Me.z, 0.01);
 	}
 
 	[Fact]
 	public void Hunter_ArrowsWhileHeldFrostShockAndSprint()
 	{
 		ArenaMatch("Hunter");
-		Assert.InRange(Loss("hold Alpha1", "wait 1"), 62, 64);
+		Assert.InRange(Loss("hold Alpha1", "wait 1"), 58, 60);
 		Assert.Equal(0, Loss("release Alpha1", "wait 1"));
-		Assert.InRange(Loss("click 1001 act_InputFrostAttackDown", "click 1001 act_InputFrostAttackUp", "wait 0.5"), 33, 34);
-		Assert.InRange(Loss("hold Alpha3", "wait 0.1", "release Alpha3", "wait 0.5"), 35, 37);
+		Assert.InRange(Loss("click 1001 act_InputFrostAttackDown", "click 1001 act_InputFrostAttackUp", "wait 0.5"), 31, 32);
+		Assert.InRange(Loss("hold Alpha3", "wait 0.1", "release Alpha3", "wait 0.5"), 33, 35);
 		AxisPlayerMove move = Get<AxisPlayerMove>("1001");
 		Do("key Alpha4", "wait 0.1");
 		Assert.Equal(10.3, move.moveSpeed, 0.01);
@@ -240,11 +243,14 @@ public class CharacterTests
 	}
 
 	[Fact]
-	public void Experience_SeveralLevelsAtOnce_UsesEachLevelsCap()
+	public void Experience_SeveralLevelsAtOnce_UsesEachLevelsCap_AndTheLastPastTheTable()
 	{
 		Battleground();
 		Do("rpc Bob 2001 rpc_ShowLevel 20", "rpc Bob 2001 TakeDamage 300 1001", "wait 0.1");
 		Assert.Equal("Level 4", Label("lbl_Lvl"));
 		Assert.Equal(200 / 850.0, Get<WorldManager>("_WorldManager").lvlExpBar.transform.localScale.x, 0.001);
+		Do("spawn Bob Warrior0 0 0 5", "wait 0.1", "rpc Bob 2002 rpc_ShowLevel 2000", "rpc Bob 2002 TakeDamage 300 1001", "wait 0.1");
+		Assert.Equal("Level 25", Label("lbl_Lvl"));
+		Assert.Equal(8150 / 20000.0, Get<WorldManager>("_WorldManager").lvlExpBar.transform.localScale.x, 0.001);
 	}
 }

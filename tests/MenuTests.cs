@@ -182,7 +182,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void StrikeQuest_LeftUnclaimed_IsLostAfterTheStrikeResets()
+	public void StrikeQuest_LeftUnclaimed_IsKeptAfterTheStrikeResets()
 	{
 		Start();
 		Do("wait 0.1");
@@ -191,11 +191,11 @@ public class MenuTests
 		Assert.Equal("1", Label("lbl_didntClaim"));
 		EncryptedPlayerPrefs.SetInt("BattlegroundStrike", 0);
 		Reload();
-		Assert.Equal("0/3", Row(4, "lbl_reqs"));
+		Assert.Equal("3/3", Row(4, "lbl_reqs"));
 		Reload();
-		Assert.Null(Find("didntClaimScreen"));
+		Assert.Equal("1", Label("lbl_didntClaim"));
 		Do("click Quest4 act_ClaimReward", "wait 0.1");
-		Assert.Equal("0", Label("lbl_Crystal"));
+		Assert.Equal(Row(4, "lbl_reward"), Label("lbl_Crystal"));
 	}
 
 	[Fact]
