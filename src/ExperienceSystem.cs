@@ -42,7 +42,7 @@ public class ExperienceSystem : MonoBehaviour
 			currentXP+=amount;
 			
 			Vector3 expScale=worldManager.lvlExpBar.transform.localScale;
-			expScale.x=(float)currentXP/(float)maxValue;
+			expScale.x=(float)currentXP/maxValue;
 
 			worldManager.lvlExpBar.transform.localScale=expScale;
 			
@@ -72,7 +72,7 @@ public class ExperienceSystem : MonoBehaviour
 			NewLevel();
 			
 			Vector3 expScale=worldManager.lvlExpBar.transform.localScale;
-			expScale.x=(float)currentXP/(float)levelExpCap[Mathf.Min(currentLevel,levelExpCap.Length)-1];
+			expScale.x=(float)currentXP/levelExpCap[Mathf.Min(currentLevel,levelExpCap.Length)-1];
 			
 			worldManager.lvlExpBar.transform.localScale=expScale;
 		}

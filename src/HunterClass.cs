@@ -77,7 +77,7 @@ public class HunterClass : MonoBehaviour
 	{
 		yield return new WaitForSeconds(0.1f);
 		
-		GetComponent<PhotonView>().RPC("rpc_ThrowBasicArrow",PhotonTargets.All,( (characterBase.agility + (int)((float)characterBase.agility * characterBase.extraAgility / 100)) *2 ) + Random.Range(1,3),GetComponent<PhotonView>().viewID);
+		GetComponent<PhotonView>().RPC("rpc_ThrowBasicArrow",PhotonTargets.All,( (characterBase.agility + (int)(characterBase.agility * characterBase.extraAgility / 100)) *2 ) + Random.Range(1,3),GetComponent<PhotonView>().viewID);
 	}
 
 	public void FrostAttackStart()
@@ -113,7 +113,7 @@ public class HunterClass : MonoBehaviour
 	{
 		yield return new WaitForSeconds(0.1f);
 		
-		GetComponent<PhotonView>().RPC("rpc_ThrowFrostArrow",PhotonTargets.All,( (characterBase.agility + (int)((float)characterBase.agility * characterBase.extraAgility / 100)) *2 ) + Random.Range(3,5),GetComponent<PhotonView>().viewID);
+		GetComponent<PhotonView>().RPC("rpc_ThrowFrostArrow",PhotonTargets.All,( (characterBase.agility + (int)(characterBase.agility * characterBase.extraAgility / 100)) *2 ) + Random.Range(3,5),GetComponent<PhotonView>().viewID);
 	}
 	
 	
@@ -150,7 +150,7 @@ public class HunterClass : MonoBehaviour
 	IEnumerator WaitForShockAttack()
 	{
 		yield return new WaitForSeconds(0.1f);
-		GetComponent<PhotonView>().RPC("rpc_ThrowShockArrow",PhotonTargets.All,( (characterBase.agility + (int)((float)characterBase.agility * characterBase.extraAgility / 100)) *2 ) + Random.Range(5,8),GetComponent<PhotonView>().viewID);
+		GetComponent<PhotonView>().RPC("rpc_ThrowShockArrow",PhotonTargets.All,( (characterBase.agility + (int)(characterBase.agility * characterBase.extraAgility / 100)) *2 ) + Random.Range(5,8),GetComponent<PhotonView>().viewID);
 	}
 
 	void StartSprint()

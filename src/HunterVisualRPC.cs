@@ -23,7 +23,7 @@ public class HunterVisualRPC : MonoBehaviour {
     [PunRPC]
     public void rpc_ThrowBasicArrow(int damage, int viewID)
     {
-        GameObject basic =(GameObject) Instantiate(basicArrow, skillFirePoint.position, skillFirePoint.rotation);
+        GameObject basic =Instantiate(basicArrow, skillFirePoint.position, skillFirePoint.rotation);
         if (this.GetComponent<PhotonView>().isMine)
         {
             SkillManager skill = basic.GetComponent<SkillManager>();
@@ -37,7 +37,7 @@ public class HunterVisualRPC : MonoBehaviour {
     [PunRPC]
     public void rpc_ThrowFrostArrow(int damage, int viewID)
     {
-        GameObject frost = (GameObject)Instantiate(frostArrow, skillFirePoint.position, skillFirePoint.rotation);
+        GameObject frost = Instantiate(frostArrow, skillFirePoint.position, skillFirePoint.rotation);
         if (this.GetComponent<PhotonView>().isMine)
         {
             SkillManager skill = frost.GetComponent<SkillManager>();
@@ -52,7 +52,7 @@ public class HunterVisualRPC : MonoBehaviour {
     [PunRPC]
     public void rpc_ThrowShockArrow(int damage, int viewID)
     {
-        GameObject shock = (GameObject)Instantiate(shockArrow, skillFirePoint.position, skillFirePoint.rotation);
+        GameObject shock = Instantiate(shockArrow, skillFirePoint.position, skillFirePoint.rotation);
         if (this.GetComponent<PhotonView>().isMine)
         {
             SkillManager skill = shock.GetComponent<SkillManager>();

@@ -94,7 +94,7 @@ public class MageClass : MonoBehaviour
 
     void IceLance()
     {
-        GetComponent<PhotonView>().RPC("rpc_ThrowIcelance", PhotonTargets.All, new object[] { characterBase.agility + (characterBase.intellect + (int)((float)characterBase.intellect * characterBase.extraIntellect / 100)) + UnityEngine.Random.Range(0, 3), GetComponent<PhotonView>().viewID });
+        GetComponent<PhotonView>().RPC("rpc_ThrowIcelance", PhotonTargets.All, new object[] { characterBase.agility + (characterBase.intellect + (int)(characterBase.intellect * characterBase.extraIntellect / 100)) + UnityEngine.Random.Range(0, 3), GetComponent<PhotonView>().viewID });
     }
 
     #endregion
@@ -122,7 +122,7 @@ public class MageClass : MonoBehaviour
 
     void Frostbolt()
     {
-        GetComponent<PhotonView>().RPC("rpc_ThrowFrostbolt", PhotonTargets.All, new object[] { characterBase.agility + (characterBase.intellect + (int)((float)characterBase.intellect * characterBase.extraIntellect / 100)) * 2 + UnityEngine.Random.Range(0, 3), GetComponent<PhotonView>().viewID });
+        GetComponent<PhotonView>().RPC("rpc_ThrowFrostbolt", PhotonTargets.All, new object[] { characterBase.agility + (characterBase.intellect + (int)(characterBase.intellect * characterBase.extraIntellect / 100)) * 2 + UnityEngine.Random.Range(0, 3), GetComponent<PhotonView>().viewID });
     }
     #endregion
 
@@ -161,7 +161,7 @@ public class MageClass : MonoBehaviour
                 {
                     if (h.tag == "Minion")
                     {
-                        h.GetComponent<PhotonView>().RPC("minionTakeDamage", PhotonTargets.All, new object[] { characterBase.agility + (characterBase.intellect + (int)((float)characterBase.intellect * characterBase.extraIntellect / 100)) + UnityEngine.Random.Range(-2, 2), GetComponent<PhotonView>().viewID });
+                        h.GetComponent<PhotonView>().RPC("minionTakeDamage", PhotonTargets.All, new object[] { characterBase.agility + (characterBase.intellect + (int)(characterBase.intellect * characterBase.extraIntellect / 100)) + UnityEngine.Random.Range(-2, 2), GetComponent<PhotonView>().viewID });
                         h.GetComponent<PhotonView>().RPC("minionStunned", PhotonTargets.All, new object[] { stunTime });
                         h.GetComponent<PhotonView>().RPC("minionSlowed", PhotonTargets.All, new object[] { slowTime });
                     }
@@ -169,7 +169,7 @@ public class MageClass : MonoBehaviour
                     {
                         if (!h.GetComponent<PhotonView>().isMine)
                         {
-                            h.GetComponent<PhotonView>().RPC("TakeDamage", PhotonTargets.All, new object[] { characterBase.agility + (characterBase.intellect + (int)((float)characterBase.intellect * characterBase.extraIntellect / 100)) + UnityEngine.Random.Range(-2, 2), GetComponent<PhotonView>().viewID });
+                            h.GetComponent<PhotonView>().RPC("TakeDamage", PhotonTargets.All, new object[] { characterBase.agility + (characterBase.intellect + (int)(characterBase.intellect * characterBase.extraIntellect / 100)) + UnityEngine.Random.Range(-2, 2), GetComponent<PhotonView>().viewID });
                             h.GetComponent<PhotonView>().RPC("Stunned", PhotonTargets.All,new object[]{ stunTime });
                             h.GetComponent<PhotonView>().RPC("Slowed", PhotonTargets.All, new object[] { slowTime });
                         }

@@ -23,7 +23,7 @@ public class MageVisualRPC : MonoBehaviour {
     [PunRPC]
     public void rpc_ThrowIcelance(int damage,int viewID)
     {
-        GameObject ice = (GameObject)Instantiate(iceLance, skillFirePoint.position, skillFirePoint.rotation);
+        GameObject ice = Instantiate(iceLance, skillFirePoint.position, skillFirePoint.rotation);
 
         if (GetComponent<PhotonView>().isMine)
         {
@@ -39,7 +39,7 @@ public class MageVisualRPC : MonoBehaviour {
     [PunRPC]
     public void rpc_ThrowFrostbolt(int damage, int viewID)
     {
-        GameObject frost = (GameObject)Instantiate(frostBolt, skillFirePoint.position, skillFirePoint.rotation);
+        GameObject frost = Instantiate(frostBolt, skillFirePoint.position, skillFirePoint.rotation);
 
         if (GetComponent<PhotonView>().isMine)
         {

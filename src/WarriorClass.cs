@@ -70,7 +70,7 @@ public class WarriorClass : MonoBehaviour
         StartCoroutine(BasicAttackCD());
 
 
-        print("Basic Attack damage: " + (characterBase.agility + (characterBase.strength + (int)((float)characterBase.strength * characterBase.extraStrength / 100f)) * 2 - Random.Range(4, 7)));
+        print("Basic Attack damage: " + (characterBase.agility + (characterBase.strength + (int)(characterBase.strength * characterBase.extraStrength / 100f)) * 2 - Random.Range(4, 7)));
 
         //Apply Skill Damage
         Collider[] hits = Physics.OverlapSphere(transform.position, 3f);
@@ -87,11 +87,11 @@ public class WarriorClass : MonoBehaviour
                     if (hit.tag == "Minion")
                     {
                         print("HİT MİNİON");
-                        StartCoroutine(ApplyBasicDamage(hit, characterBase.agility + (characterBase.strength + (int)((float)characterBase.strength * characterBase.extraStrength / 100f)) * 2 - Random.Range(4, 7)));
+                        StartCoroutine(ApplyBasicDamage(hit, characterBase.agility + (characterBase.strength + (int)(characterBase.strength * characterBase.extraStrength / 100f)) * 2 - Random.Range(4, 7)));
                     }
                     else if (!hit.GetComponent<PhotonView>().isMine)
                     {
-                        StartCoroutine(ApplyBasicDamage(hit, characterBase.agility + (characterBase.strength + (int)((float)characterBase.strength * characterBase.extraStrength / 100f)) * 2 - Random.Range(4, 7)));
+                        StartCoroutine(ApplyBasicDamage(hit, characterBase.agility + (characterBase.strength + (int)(characterBase.strength * characterBase.extraStrength / 100f)) * 2 - Random.Range(4, 7)));
                     }
                 }
             }
@@ -149,7 +149,7 @@ public class WarriorClass : MonoBehaviour
 
         StartCoroutine(PlayAnimation(2.5f));
 
-        print("Bladestorm damage: " + (characterBase.agility + (characterBase.strength * 2 + (int)((float)characterBase.strength * characterBase.extraStrength / 100f)) - Random.Range(8, 11)));
+        print("Bladestorm damage: " + (characterBase.agility + (characterBase.strength * 2 + (int)(characterBase.strength * characterBase.extraStrength / 100f)) - Random.Range(8, 11)));
 
         for (int i = 0; i < 5; i++)
         {
@@ -168,12 +168,12 @@ public class WarriorClass : MonoBehaviour
                         if (hit.tag == "Minion")
                         {
                             hit.GetComponent<PhotonView>().RPC("minionTakeDamage", PhotonTargets.All,
-                            characterBase.agility + (characterBase.strength + (int)((float)characterBase.strength * characterBase.extraStrength / 100f)) * 2 - Random.Range(8, 11), GetComponent<PhotonView>().viewID);
+                            characterBase.agility + (characterBase.strength + (int)(characterBase.strength * characterBase.extraStrength / 100f)) * 2 - Random.Range(8, 11), GetComponent<PhotonView>().viewID);
                         }
                         else if (!hit.GetComponent<PhotonView>().isMine)
                         {
                             hit.GetComponent<PhotonView>().RPC("TakeDamage", PhotonTargets.All,
-                            characterBase.agility + (characterBase.strength + (int)((float)characterBase.strength * characterBase.extraStrength / 100f)) * 2 - Random.Range(8, 11), GetComponent<PhotonView>().viewID);
+                            characterBase.agility + (characterBase.strength + (int)(characterBase.strength * characterBase.extraStrength / 100f)) * 2 - Random.Range(8, 11), GetComponent<PhotonView>().viewID);
                         }
                     }
                 }
@@ -221,10 +221,10 @@ public class WarriorClass : MonoBehaviour
 
     private void Thunderbolt()
     {
-        print("Thunderbolt damage: " + (characterBase.agility + (characterBase.strength + (int)((float)characterBase.strength * characterBase.extraStrength / 100f)) * 2 + Random.Range(4, 6)));
+        print("Thunderbolt damage: " + (characterBase.agility + (characterBase.strength + (int)(characterBase.strength * characterBase.extraStrength / 100f)) * 2 + Random.Range(4, 6)));
 
         GetComponent<PhotonView>().RPC("rpc_ThrowThunderbolt", PhotonTargets.All,
-            characterBase.agility + (characterBase.strength + (int)((float)characterBase.strength * characterBase.extraStrength / 100f))* 2 + Random.Range(4, 6), GetComponent<PhotonView>().viewID);
+            characterBase.agility + (characterBase.strength + (int)(characterBase.strength * characterBase.extraStrength / 100f))* 2 + Random.Range(4, 6), GetComponent<PhotonView>().viewID);
     }
     #endregion
 

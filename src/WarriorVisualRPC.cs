@@ -53,7 +53,7 @@ public class WarriorVisualRPC : MonoBehaviour
 	
 	[PunRPC]public void rpc_ThrowThunderbolt(int damage,int viewID)
 	{
-		GameObject bolt=(GameObject)Instantiate(thunderbolt,thunderboltFirePoint.position,thunderboltFirePoint.rotation);
+		GameObject bolt=Instantiate(thunderbolt,thunderboltFirePoint.position,thunderboltFirePoint.rotation);
 		
 		if(GetComponent<PhotonView>().isMine)
 		{
