@@ -94,7 +94,7 @@ public class MageClass : MonoBehaviour
 
     void IceLance()
     {
-        GetComponent<PhotonView>().RPC("rpc_ThrowIcelance", PhotonTargets.All, new object[] { characterBase.agility + (characterBase.intellect + (int)(characterBase.intellect * characterBase.extraIntellect / 100)) + UnityEngine.Random.Range(0, 3), GetComponent<PhotonView>().viewID });
+        GetComponent<PhotonView>().RPC("rpc_ThrowIcelance", PhotonTargets.All, characterBase.agility + (characterBase.intellect + (int)(characterBase.intellect * characterBase.extraIntellect / 100)) + UnityEngine.Random.Range(0, 3), GetComponent<PhotonView>().viewID);
     }
 
     #endregion
@@ -122,7 +122,7 @@ public class MageClass : MonoBehaviour
 
     void Frostbolt()
     {
-        GetComponent<PhotonView>().RPC("rpc_ThrowFrostbolt", PhotonTargets.All, new object[] { characterBase.agility + (characterBase.intellect + (int)(characterBase.intellect * characterBase.extraIntellect / 100)) * 2 + UnityEngine.Random.Range(0, 3), GetComponent<PhotonView>().viewID });
+        GetComponent<PhotonView>().RPC("rpc_ThrowFrostbolt", PhotonTargets.All, characterBase.agility + (characterBase.intellect + (int)(characterBase.intellect * characterBase.extraIntellect / 100)) * 2 + UnityEngine.Random.Range(0, 3), GetComponent<PhotonView>().viewID);
     }
     #endregion
 
@@ -133,7 +133,7 @@ public class MageClass : MonoBehaviour
         GetComponent<AxisPlayerMove>().isSpellCasting = true;
         mageSkills[2].currentCooldown = 0;
         StartCoroutine(PlayAnimation(0.5f));
-        GetComponent<PhotonView>().RPC("SetTrigger", PhotonTargets.All, new object[] { mageSkills[2].animations[0] });
+        GetComponent<PhotonView>().RPC("SetTrigger", PhotonTargets.All, mageSkills[2].animations[0]);
         StartCoroutine(FrostNovaAct());
     }
 
@@ -161,17 +161,17 @@ public class MageClass : MonoBehaviour
                 {
                     if (h.tag == "Minion")
                     {
-                        h.GetComponent<PhotonView>().RPC("minionTakeDamage", PhotonTargets.All, new object[] { characterBase.agility + (characterBase.intellect + (int)(characterBase.intellect * characterBase.extraIntellect / 100)) + UnityEngine.Random.Range(-2, 2), GetComponent<PhotonView>().viewID });
-                        h.GetComponent<PhotonView>().RPC("minionStunned", PhotonTargets.All, new object[] { stunTime });
-                        h.GetComponent<PhotonView>().RPC("minionSlowed", PhotonTargets.All, new object[] { slowTime });
+                        h.GetComponent<PhotonView>().RPC("minionTakeDamage", PhotonTargets.All, characterBase.agility + (characterBase.intellect + (int)(characterBase.intellect * characterBase.extraIntellect / 100)) + UnityEngine.Random.Range(-2, 2), GetComponent<PhotonView>().viewID);
+                        h.GetComponent<PhotonView>().RPC("minionStunned", PhotonTargets.All, stunTime);
+                        h.GetComponent<PhotonView>().RPC("minionSlowed", PhotonTargets.All, slowTime);
                     }
                     else
                     {
                         if (!h.GetComponent<PhotonView>().isMine)
                         {
-                            h.GetComponent<PhotonView>().RPC("TakeDamage", PhotonTargets.All, new object[] { characterBase.agility + (characterBase.intellect + (int)(characterBase.intellect * characterBase.extraIntellect / 100)) + UnityEngine.Random.Range(-2, 2), GetComponent<PhotonView>().viewID });
-                            h.GetComponent<PhotonView>().RPC("Stunned", PhotonTargets.All,new object[]{ stunTime });
-                            h.GetComponent<PhotonView>().RPC("Slowed", PhotonTargets.All, new object[] { slowTime });
+                            h.GetComponent<PhotonView>().RPC("TakeDamage", PhotonTargets.All, characterBase.agility + (characterBase.intellect + (int)(characterBase.intellect * characterBase.extraIntellect / 100)) + UnityEngine.Random.Range(-2, 2), GetComponent<PhotonView>().viewID);
+                            h.GetComponent<PhotonView>().RPC("Stunned", PhotonTargets.All, stunTime);
+                            h.GetComponent<PhotonView>().RPC("Slowed", PhotonTargets.All, slowTime);
                         }
                     }
                     
@@ -221,7 +221,7 @@ public class MageClass : MonoBehaviour
         {
             nextTeleportPos = transform.position + GetComponent<AxisPlayerMove>().myRotationObject.forward * 7;
         }
-        GetComponent<PhotonView>().RPC("rpc_Teleport",PhotonTargets.All, new object[] { nextTeleportPos });
+        GetComponent<PhotonView>().RPC("rpc_Teleport",PhotonTargets.All, nextTeleportPos);
 
     }
 
