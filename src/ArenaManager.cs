@@ -365,9 +365,7 @@ public class ArenaManager : MonoBehaviour
             
             actionPrefab.name = "_ReportPrefab";
             
-			UILabel label = GetComponentInChildren<UILabel>();
-
-			label = actionPrefab.GetComponentsInChildren<UILabel>()[0];
+			UILabel label = actionPrefab.GetComponentsInChildren<UILabel>()[0];
 
 			label.text = actionReports[i].leftText + " " + actionReports[i].middleText + " " + actionReports[i].rightText;
 
