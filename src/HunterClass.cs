@@ -162,10 +162,10 @@ public class HunterClass : MonoBehaviour
 
 		GetComponent<AxisPlayerMove>().moveSpeed+=2;
 		GetComponent<PhotonView>().RPC("rpc_SprintStart",PhotonTargets.All);
-		StartCoroutine(EndSwift(timer));
+		StartCoroutine(EndSprint(timer));
 	}
 	
-	IEnumerator EndSwift(float timer)
+	IEnumerator EndSprint(float timer)
 	{
 		
 		yield return new WaitForSeconds(timer);
